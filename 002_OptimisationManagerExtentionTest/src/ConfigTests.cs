@@ -170,7 +170,7 @@ namespace OptimisationManagerExtentionTests
             config.Common.Login = 12345;
             // The key name must match the text the Login property writes under, or the delete
             // leaves the value in place.
-            config.DeleteKey(ENUM_SectionType.COMMON, "Login");
+            config.DeleteKey(ENUM_SectionType.Common, "Login");
 
             Assert.AreEqual(null, config.Common.Login, "Key mast be deleted");
         }
@@ -181,7 +181,7 @@ namespace OptimisationManagerExtentionTests
             config.Common.Login = 12345;
             // Dropping the whole COMMON section must also clear keys written through Common, so
             // Login reads back as null.
-            config.DeleteSection(ENUM_SectionType.COMMON);
+            config.DeleteSection(ENUM_SectionType.Common);
 
             Assert.AreEqual(null, config.Common.Login, "Key mast be deleted");
         }

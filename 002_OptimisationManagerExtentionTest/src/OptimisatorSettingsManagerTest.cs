@@ -37,7 +37,7 @@ namespace OptimisationManagerExtentionTests
             ,  Login =152025
             , TF = ENUM_Timeframes.D1
             , From = DateTime.Now.Date.AddYears(-1)
-            , OptimisationMode = ENUM_OptimisationMode.Complete_Algoritm
+            , OptimisationMode = ENUM_OptimisationMode.Slow_complete_algorithm
             , Pass= "qwerty123"
             , pathToBot = @"Advisors\ExpertMACD.ex5"
             , ReportName = "MyTestReport"
