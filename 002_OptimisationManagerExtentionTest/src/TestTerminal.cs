@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Text;
+using OptimisationManagerExtention.Model;
 
 namespace OptimisationManagerExtentionTests
 {
@@ -23,5 +24,11 @@ namespace OptimisationManagerExtentionTests
             Directory.CreateDirectory(Path.Combine(dir.FullName, "MQL5", "Profiles", "Tester"));
             return dir;
         }
+
+        /// <summary>
+        /// Reports\&lt;terminal&gt;\&lt;expert&gt; in the real model's working directory.
+        /// </summary>
+        public static string CreateResults(string id, string expert) =>
+            Directory.CreateDirectory(Path.Combine(ModelCreator.WorkingDirectory, "Reports", id, expert)).FullName;
     }
 }
