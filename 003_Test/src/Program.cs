@@ -139,7 +139,7 @@ namespace Test
         public void LoadBotParams(string fullExpertName, string TerminalID, out OptimisationInputData? optimisationInputData)
         {
             // Sets the out value to null, so callers always get no input data from this mock.
-            optimisationInputData = default(OptimisationInputData);
+            optimisationInputData = null;
 
             Console.WriteLine("LoadBotParams");
         }
