@@ -244,12 +244,17 @@ namespace OptimisationManagerExtention.Model
             return terminal == null || bot == null ? null : new DirectoryInfo(Path.Combine(currentWorkingDirectory.Reports.FullName, terminal, bot));
         }
 
+        /// <summary>
+        /// The folder whose reports fill the tables; StartTest reads its settings.
+        /// </summary>
+        private DirectoryInfo loadedResultsDirectory;
+
         public void LoadOptimisations()
         {
-            DirectoryInfo directory = GetResultsDirectory();
+            loadedResultsDirectory = GetResultsDirectory();
             OptimisationResultsColumnHeadders.Clear();
-            LoadReport(HistoryOptimisationResults, directory, "History.xml");
-            LoadReport(ForvardOptimisationResults, directory, "Forward.xml");
+            LoadReport(HistoryOptimisationResults, loadedResultsDirectory, "History.xml");
+            LoadReport(ForvardOptimisationResults, loadedResultsDirectory, "Forward.xml");
             OnPropertyChanged(nameof(OptimisationResultsColumnHeadders));
             OnPropertyChanged(nameof(HistoryOptimisationResults));
             OnPropertyChanged(nameof(ForvardOptimisationResults));
@@ -278,7 +283,7 @@ namespace OptimisationManagerExtention.Model
         }
 
         /// <summary>
-        /// Tests one row of the chosen results: the saved set file gets the row's values for the
+        /// Tests one row of the loaded results: the saved set file gets the row's values for the
         /// parameters it has columns for, then the saved settings are run off the caller's thread.
         /// </summary>
         public void StartTest(ENUM_TableType TableType, int rowIndex)
@@ -287,7 +292,7 @@ namespace OptimisationManagerExtention.Model
             ConfigCreator_inputData data;
             OptimisationInputData optData;
             List<ParamsItem> setFileParams;
-            using (OptimisatorSettingsManager settings = optimisatorSettingsManagerCreator.Create(GetResultsDirectory().FullName))
+            using (OptimisatorSettingsManager settings = optimisatorSettingsManagerCreator.Create(loadedResultsDirectory.FullName))
             {
                 data = settings.ConfigCreator_inputData;
                 optData = settings.OptimisationInputData;

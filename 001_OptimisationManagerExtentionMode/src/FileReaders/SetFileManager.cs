@@ -79,7 +79,7 @@ namespace OptimisationManagerExtention.Model.FileReaders
             List<string> lines = new List<string>();
             foreach (ParamsItem item in Params)
             {
-                lines.Add(item.Start == null && item.Step == null && item.Stop == null ? $"{item.Variable}={item.Value}" :
+                lines.Add(string.IsNullOrEmpty(item.Start + item.Step + item.Stop) ? $"{item.Variable}={item.Value}" :
                     $"{item.Variable}={item.Value}||{item.Start}||{item.Step}||{item.Stop}||{(item.IsOptimize ? "Y" : "N")}");
             }
             File.WriteAllLines(FileInfo.FullName, lines, encoding);

@@ -83,8 +83,8 @@ namespace OptimisationManagerExtention.Model.Terminal
             };
             process.Exited += (sender, e) =>
             {
-                TerminalClosed?.Invoke(this);
-                stopped.Set();
+                try { TerminalClosed?.Invoke(this); }
+                finally { stopped.Set(); }
             };
             stopped.Reset();
             bool started = false;
