@@ -218,6 +218,10 @@ namespace OptimisationManagerExtention.Model.OptimisationManager
             {
                 tryCount++;
                 Thread.Sleep(500);
+                // FileInfo keeps what it first read, so a report written meanwhile is seen only
+                // after a refresh.
+                defaultReport.Refresh();
+                forwardReport.Refresh();
             }
 
             // The folder name is the bot file name up to its first dot, e.g. "My.Bot.ex5" gives
