@@ -56,8 +56,8 @@ namespace OptimisationManagerExtention.Model
                 setFileManagerCreator, currentWorkingDirectory, UpdateProgress, optimisatorSettingsManagerCreator);
 
             TerminalsID = new ObservableCollection<string>(terminalDirectory.Terminals.Select(x => x.Name));
-            foreach (var keeper in new[] { TerminalsAfterOptimisation_Selected, BotsAfterOptimisation_Selected })
-                keeper.PropertyChanged += OnPropertyChanged;
+            TerminalsAfterOptimisation_Selected.PropertyChanged += OnPropertyChanged;
+            BotsAfterOptimisation_Selected.PropertyChanged += OnPropertyChanged;
             Status.PropertyChanged += OnPropertyChanged;
             PB_Value.PropertyChanged += OnPropertyChanged;
             UpdateTerminalsAfterOptimisation();

@@ -42,8 +42,8 @@ namespace OptimisationManagerExtention.Model.Terminal
             return new Config(path);
         }
 
-        public void DeleteKey(ENUM_SectionType section, string key) => Write(section, key, null);
-        public void DeleteSection(ENUM_SectionType section) => Write(section, null, null);
+        public void DeleteKey(ENUM_SectionType section, string key) => SetValue(section, key, null);
+        public void DeleteSection(ENUM_SectionType section) => SetValue(section, null, null);
 
         /// <summary>
         /// The value of the key, or null when the file, the section or the key is missing.
@@ -55,12 +55,10 @@ namespace OptimisationManagerExtention.Model.Terminal
             return index < 0 ? null : lines[index].Substring(lines[index].IndexOf('=') + 1).Trim();
         }
 
-        public void SetValue(ENUM_SectionType section, string key, string value) => Write(section, key, value);
-
         /// <summary>
         /// Sets key=value; a null value removes the key, and a null key the whole section.
         /// </summary>
-        private void Write(ENUM_SectionType section, string key, string value)
+        public void SetValue(ENUM_SectionType section, string key, string value)
         {
             List<string> lines = Read(out Encoding encoding);
             int start = FindSection(lines, section, out int end);
