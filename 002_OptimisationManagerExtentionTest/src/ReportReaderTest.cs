@@ -282,13 +282,14 @@ xmlns:html=""http://www.w3.org/TR/REC-html40"">
             {
                 int index = 0;
 
-                // Read returns false once the rows run out, which ends the loop; a reader that
-                // returns no rows at all would pass this loop without asserting anything.
+                // Read returns false once the rows run out, which ends the loop; the count after it
+                // catches a reader that returns too few rows or none.
                 while (reader.Read(out List<KeyValuePair<string, object>> lines))
                 {
                     CollectionAssert.AreEqual(expected[index], lines, comparer, $"Collection at the index {index} is different");
                     index++;
                 }
+                Assert.AreEqual(expected.Length, index, "Rows read");
             }
         }
     }

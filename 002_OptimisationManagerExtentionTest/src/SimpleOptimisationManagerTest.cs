@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Threading.Tasks;
 using Microsoft.VisualStudio.TestTools.UnitTesting;
 using OptimisationManagerExtention.Model;
 using OptimisationManagerExtention.Model.DirectoryManagers;
@@ -16,7 +17,8 @@ namespace OptimisationManagerExtentionTests
     {
         /// <summary>
         /// The base CreateConfig names a WPF MessageBox, which Mono lacks; this one writes only the
-        /// keys that the stand-in terminal and the report move read.
+        /// keys that the stand-in terminal and the report move read, and gives null for a server
+        /// as the base does for one it rejects. The report is written a second after its move starts.
         /// </summary>
         class Manager : SimpleOptimisationManager
         {
@@ -26,19 +28,25 @@ namespace OptimisationManagerExtentionTests
 
             protected override Config CreateConfig(ConfigCreator_inputData data, OptimisationInputData optData)
             {
+                if (data.Server != null) return null;
                 Config config = configCreator.Create(Path.Combine(currentWorkingDirectory.Configs.FullName, data.TerminalID + ".ini"));
                 config.Tester.Expert = data.pathToBot;
                 config.Tester.ShutdownTerminal = true;
                 return config;
             }
+
+            protected override void MoveReportToWorkingDirectery(ITerminalManager terminal, string FileName, ConfigCreator_inputData data, OptimisationInputData optData)
+            {
+                Task.Delay(1000).ContinueWith(x => File.WriteAllText(Path.Combine(terminal.TerminalChangeableDirectory.FullName, FileName + ".xml"), "history"));
+                base.MoveReportToWorkingDirectery(terminal, FileName, data, optData);
+            }
         }
 
-        [TestMethod]
+        [TestMethod, Timeout(120000)]
         public void StartOptimisation_MovesReportsAndSavesSettings_Test()
         {
             const string ID = "G0000000000000000000000000000000";
             DirectoryInfo dir = TestTerminal.Create(ID);
-            File.WriteAllText(Path.Combine(dir.FullName, "Expert.xml"), "history");
             string setFile = Path.Combine(dir.FullName, "MQL5", "Profiles", "Tester", "Expert.set");
             File.WriteAllText(setFile, "Lots=0.1\r\n");
             var directory = new OptimisationExtentionWorkingDirectory(Path.Combine(TestTerminal.ApplicationData, "Work"));
@@ -47,12 +55,19 @@ namespace OptimisationManagerExtentionTests
                 [ID] = new BotParamKeeper { BotName = Path.Combine("Advisors", "Expert.ex5"), BotParams = new SetFileManager(setFile, false) }
             };
 
-            new Manager(directory, keepers, new List<TerminalAndBotItem> { new TerminalAndBotItem { TerminalID = ID } }).StartOptimisation();
+            var row = new TerminalAndBotItem { TerminalID = ID };
+            var manager = new Manager(directory, keepers, new List<TerminalAndBotItem> { row });
+            manager.StartOptimisation();
 
             string results = Path.Combine(directory.Reports.FullName, ID, "Expert");
             Assert.AreEqual("history", File.ReadAllText(Path.Combine(results, "History.xml")));
             Assert.IsFalse(File.Exists(Path.Combine(dir.FullName, "Expert.xml")), "The report is moved");
             Assert.AreEqual("Lots", new OptimisatorSettingsManager(results).SetFileParams[0].Variable);
+
+            // A rejected server gives no config: no terminal is started, so neither run waits or throws.
+            row.Server = "broker";
+            manager.StartOptimisation();
+            manager.StartTest(new ConfigCreator_inputData { TerminalID = ID, Server = "broker" }, default);
         }
     }
 }

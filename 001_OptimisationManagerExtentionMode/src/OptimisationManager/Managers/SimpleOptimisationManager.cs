@@ -66,6 +66,7 @@ namespace OptimisationManagerExtention.Model.OptimisationManager.Managers
                 ConfigCreator_inputData ConfigCreator_inputData = GetConfigCreator_inputData(pair.Key);
                 OptimisationInputData OptimisationInputData = pair.Value.OptimisationData;
                 Config config = CreateConfig(ConfigCreator_inputData, OptimisationInputData);
+                if (config == null) continue;
                 ITerminalManager terminalManager = GetTerminal(config, pair.Key);
                 // Subscribed before Run so a terminal that closes quickly still has its reports
                 // moved.
