@@ -134,7 +134,7 @@ namespace OptimisationManagerExtention.Model.OptimisationManager
             config.Common.Login = data.Login;
             config.Common.Password = data.Pass;
             config.Common.CertPassword = data.CertPass;
-            if (!String.IsNullOrEmpty(data.Server) && !String.IsNullOrWhiteSpace(data.Server))
+            if (!String.IsNullOrWhiteSpace(data.Server))
             {
                 try
                 {
