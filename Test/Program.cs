@@ -96,7 +96,7 @@ namespace Test
             get => selectedTerminal;
             // The setter never replaces the keeper; it only pushes the new value into the existing
             // one, so the PropertyChanged subscription made in the constructor stays attached.
-            set => selectedTerminal.SetVar((int)value);
+            set => selectedTerminal.SetVar(value);
         }
 
         public ObservableCollection<string> BotsAfterOptimisation => new ObservableCollection<string>();
@@ -106,7 +106,7 @@ namespace Test
             get => selectedBots;
             // Same as the terminal selection: the value is copied into the existing keeper so its
             // subscription is kept.
-            set => selectedBots.SetVar((int)value);
+            set => selectedBots.SetVar(value);
         }
 
         public event PropertyChangedEventHandler PropertyChanged;

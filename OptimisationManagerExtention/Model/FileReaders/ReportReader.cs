@@ -98,7 +98,7 @@ namespace OptimisationManagerExtention.Model.FileReaders
                     }
                     catch (Exception)
                     {
-                        return Convert.ToInt32(value) == 1 ? true : false;
+                        return Convert.ToInt32(value) == 1;
                     }
                 // Other types, such as "String", are returned as the raw text.
                 default: return value;

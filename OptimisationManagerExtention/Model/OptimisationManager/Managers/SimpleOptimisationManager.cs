@@ -106,7 +106,7 @@ namespace OptimisationManagerExtention.Model.OptimisationManager.Managers
         {
             TerminalAndBotItem item = selectedTerminals.Find(x => x.TerminalID == TerminalID);
             BotParamKeeper BotParamKeeper = botParamsKeeper[TerminalID];
-            ConfigCreator_inputData ConfigCreator_inputData = new ConfigCreator_inputData()
+            return new ConfigCreator_inputData()
             {
                 TerminalID = TerminalID,
                 pathToBot = BotParamKeeper.BotName,
@@ -122,7 +122,6 @@ namespace OptimisationManagerExtention.Model.OptimisationManager.Managers
                 TF = item.GetTF,
                 ReportName = new FileInfo(BotParamKeeper.BotName).Name.Split('.')[0]
             };
-            return ConfigCreator_inputData;
         }
     }
 }
