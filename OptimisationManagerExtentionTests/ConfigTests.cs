@@ -101,16 +101,16 @@ namespace OptimisationManagerExtentionTests
 
             Random rnd = new Random();
             int r = rnd.Next(300);
-            int r2 = 0;
+            int proxyType = 0;
             // Buckets 0..100, 101..200 and 201..299 map to 0, 1 and 2, so the cast below assumes
             // the enum defines those three values.
             if (r <= 100)
-                r2 = 0;
+                proxyType = 0;
             else
-                r2 = r > 100 && r <= 200 ? 1 : 2;
+                proxyType = r > 100 && r <= 200 ? 1 : 2;
 
          
-            expectetion = (ENUM_ProxyType)r2;
+            expectetion = (ENUM_ProxyType)proxyType;
 
             config.Common.ProxyType = expectetion;
             result = config.Common.ProxyType;

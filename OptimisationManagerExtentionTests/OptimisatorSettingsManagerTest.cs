@@ -94,14 +94,14 @@ namespace OptimisationManagerExtentionTests
 
             using (var os2 = new OptimisatorSettingsManager(path))
             {
-                var in1 = os2.ConfigCreator_inputData;
-                var in2 = os2.OptimisationInputData;
+                var configData = os2.ConfigCreator_inputData;
+                var optimisationData = os2.OptimisationInputData;
                 var settingsparam = os2.SetFileParams; 
                 // CollectionAssert calls the IComparer overload, so the lists must match item by
                 // item in the same order.
                 CollectionAssert.AreEqual(Params, settingsparam, comparer);
-                Assert.AreEqual(true, comparer.Compare(in2, optData));
-                Assert.AreEqual(true, comparer.Compare(in1, configCreatorData));
+                Assert.AreEqual(true, comparer.Compare(optimisationData, optData));
+                Assert.AreEqual(true, comparer.Compare(configData, configCreatorData));
             };
 
 
@@ -124,10 +124,10 @@ namespace OptimisationManagerExtentionTests
             var X = (ParamsItem)x; var Y = (ParamsItem)y;
             // Each item is flattened to one string such as "Param 1=3||1||1||2||Y", so any
             // differing field changes the result and order-sensitive comparison is enough.
-            string X1 = $"{X.Variable}={X.Value}||{X.Start}||{X.Step}||{X.Stop}||{(X.IsOptimize ? "Y":"N")}";
-            string Y1 = $"{Y.Variable}={Y.Value}||{Y.Start}||{Y.Step}||{Y.Stop}||{(Y.IsOptimize ? "Y" : "N")}";
+            string xParam = $"{X.Variable}={X.Value}||{X.Start}||{X.Step}||{X.Stop}||{(X.IsOptimize ? "Y":"N")}";
+            string yParam = $"{Y.Variable}={Y.Value}||{Y.Start}||{Y.Step}||{Y.Stop}||{(Y.IsOptimize ? "Y" : "N")}";
 
-            return X1.CompareTo(Y1);
+            return xParam.CompareTo(yParam);
         }
 
 
@@ -173,13 +173,13 @@ namespace OptimisationManagerExtentionTests
         {
 
             // IsNullOrWhiteSpace already covers null and empty, so either check alone gives the
-            // same B1.
-            var B1 = String.IsNullOrEmpty(x) || String.IsNullOrWhiteSpace(x);
-            var B2 = String.IsNullOrEmpty(y) || String.IsNullOrWhiteSpace(y);
+            // same xIsBlank.
+            var xIsBlank = String.IsNullOrEmpty(x) || String.IsNullOrWhiteSpace(x);
+            var yIsBlank = String.IsNullOrEmpty(y) || String.IsNullOrWhiteSpace(y);
 
             // Two blank values count as equal even if one is null and the other is spaces;
             // otherwise a null x is never equal to a non-blank y.
-            return (B1 && B2) || (x != null && x.CompareTo(y) == 0);
+            return (xIsBlank && yIsBlank) || (x != null && x.CompareTo(y) == 0);
 
         }
       

@@ -208,12 +208,12 @@ namespace OptimisationManagerExtention.Model.FileReaders
                     writer.WriteString(item.Variable);
                     writer.WriteEndAttribute();
 
-                    AddButtonParam(writer, nameof(ParamsItem.Value), item.Value);
-                    AddButtonParam(writer, nameof(ParamsItem.Start), item.Start);
-                    AddButtonParam(writer, nameof(ParamsItem.Step), item.Step);
-                    AddButtonParam(writer, nameof(ParamsItem.Stop), item.Stop);
+                    AddParamElement(writer, nameof(ParamsItem.Value), item.Value);
+                    AddParamElement(writer, nameof(ParamsItem.Start), item.Start);
+                    AddParamElement(writer, nameof(ParamsItem.Step), item.Step);
+                    AddParamElement(writer, nameof(ParamsItem.Stop), item.Stop);
                     // bool.ToString gives "True" or "False", which Convert.ToBoolean reads back.
-                    AddButtonParam(writer, nameof(ParamsItem.IsOptimize), item.IsOptimize.ToString());
+                    AddParamElement(writer, nameof(ParamsItem.IsOptimize), item.IsOptimize.ToString());
                     writer.WriteEndElement();
                 }
                 writer.WriteEndElement();
@@ -237,7 +237,7 @@ namespace OptimisationManagerExtention.Model.FileReaders
             writer.WriteString(Value);
             writer.WriteEndElement();
         }
-        internal static void AddButtonParam(XmlTextWriter writer, string Node, string Value)
+        internal static void AddParamElement(XmlTextWriter writer, string Node, string Value)
         {
             writer.WriteStartElement(Node);
             writer.WriteString(Value);

@@ -17,13 +17,13 @@ namespace OptimisationManagerExtention.Model.Terminal
         {
             if (string.IsNullOrEmpty(adress) || string.IsNullOrWhiteSpace(adress))
                 throw new ArgumentException("adress is incorrect");
-            string[] c = adress.Split(':');
-            if (c.Length != 2)
+            string[] parts = adress.Split(':');
+            if (parts.Length != 2)
                 throw new ArgumentException("adress is incorrect");
-            IP = new IPv4Adress(c[0]);
+            IP = new IPv4Adress(parts[0]);
             // Convert.ToUInt32 throws on non-numeric or negative text; no upper port bound is
             // checked here.
-            Port = Convert.ToUInt32(c[1]);
+            Port = Convert.ToUInt32(parts[1]);
         }
 
         public IPv4Adress IP { get; }
@@ -41,15 +41,15 @@ namespace OptimisationManagerExtention.Model.Terminal
 
         public IPv4Adress(string adress)
         {
-            string[] c = adress.Split('.');
-            if (c.Length != 4)
+            string[] octets = adress.Split('.');
+            if (octets.Length != 4)
                 throw new ArgumentException("ip is incorrect");
             // Each octet is cast to char without a range check, so values above 255 are kept as
             // is.
-            part_1 = (char)Convert.ToInt32(c[0]);
-            part_2 = (char)Convert.ToInt32(c[1]);
-            part_3 = (char)Convert.ToInt32(c[2]);
-            part_4 = (char)Convert.ToInt32(c[3]);
+            part_1 = (char)Convert.ToInt32(octets[0]);
+            part_2 = (char)Convert.ToInt32(octets[1]);
+            part_3 = (char)Convert.ToInt32(octets[2]);
+            part_4 = (char)Convert.ToInt32(octets[3]);
         }
 
         /// <summary>
